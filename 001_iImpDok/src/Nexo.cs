@@ -328,6 +328,8 @@ namespace i_ImpDok
                         return false;
                     }
                 }
+                else if (_ParImportu.AktualizacjaP)
+                    asortyment = Asortyment_Aktualizuj(asortyment, _Poz);
                 PozycjaDokumentu pd;
                 if (asortyment == null)
                 {
@@ -447,7 +449,7 @@ namespace i_ImpDok
                         _dokument.Podtytul = $"do zamówienia {dok.NrDokumentuPowiazany}";
                     if (dok.Waluta != "PLN")
                     {
-                        _dokument.Waluta.Symbol = dok.Waluta;
+                        _dokument.Waluta = Waluta_Szukaj(dok.Waluta);
                     }
                     obiektDokumentu.Dokument.Uwagi = dok.Uwagi ?? "";
                     ///
@@ -592,6 +594,8 @@ namespace i_ImpDok
                         return false;
                     }
                 }
+                else if (_ParImportu.AktualizacjaP)
+                    asortyment = Asortyment_Aktualizuj(asortyment, _Poz);
                 PozycjaDokumentu pd;
                 if (asortyment == null)
                 {
@@ -653,7 +657,7 @@ namespace i_ImpDok
 
                     if (dok.Waluta != "PLN")
                     {
-                        _dokument.Waluta.Symbol = dok.Waluta;
+                        _dokument.Waluta = Waluta_Szukaj(dok.Waluta);
                     }
                     obiektDokumentu.Dokument.Uwagi = dok.Uwagi;
                     ///

@@ -22,7 +22,6 @@ namespace PomocneExcel
     {
 
       lPozostaleKolumny.Clear();
-      this.lKolumnyWzorcowe.Clear();
 
       this.lKolumnyWzorcowe = lKolumnyWzorcowe;
       dtTabelaMapowania = dtTabela;
