@@ -21,9 +21,9 @@ namespace InsERT.Moria.ModelDanych
 
         internal virtual void Sprawdz() { }
 
-        internal void Wymagane(string pole, string wartosc)
+        internal void Wymagane(string pole, object wartosc)
         {
-            if (string.IsNullOrEmpty(wartosc))
+            if (wartosc == null || wartosc as string == "")
                 BledyPol.Add(new KeyValuePair<IDataError, string>(BladDanych.Wymagane, pole));
         }
     }
@@ -199,8 +199,7 @@ namespace InsERT.Moria.ModelDanych
 
         internal override void Sprawdz()
         {
-            if (Podmiot == null)
-                BledyPol.Add(new KeyValuePair<IDataError, string>(BladDanych.Wymagane, "Podmiot"));
+            Wymagane("Podmiot", Podmiot);
             if (Pozycje.Count == 0)
                 Bledy.Add(new BladDanych("Dokument nie ma pozycji."));
         }
