@@ -13,8 +13,9 @@ namespace Testy
 {
     public class ExcelTests
     {
-        private static readonly StringCollection Cele = new StringCollection { "Nazwa", "Cena", "Ilosc", "Uwagi" };
+        private static readonly StringCollection Cele = new StringCollection { "Nazwa", "Cena", "CenaNetto", "Ilosc", "Uwagi" };
 
+        // towary.xlsx: sheet Towary with the headers " Nazwa ", Cena, ilosc and Uwagi, and a named range Ceny listed before it.
         private static DlaExcel Excel()
         {
             var excel = new DlaExcel { PlikExcel = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dane", "towary.xlsx") };
@@ -29,7 +30,7 @@ namespace Testy
         [Fact]
         public void TabelaMapowaniaLaczyTylkoIdentyczneNazwy()
         {
-            Assert.Equal(new[] { "Nazwa|Nazwa", "Cena|Cena", "ilosc|", "Uwagi|Uwagi" }, Wiersze(Excel().TabelaMapingu, "Source", "Destination"));
+            Assert.Equal(new[] { " Nazwa |Nazwa", "Cena|Cena", "ilosc|", "Uwagi|Uwagi" }, Wiersze(Excel().TabelaMapingu, "Source", "Destination"));
         }
 
         [Fact]
@@ -74,15 +75,17 @@ namespace Testy
                 var siatka = (RadGridView)mapowanie.Controls[0];
                 Assert.Equal(2, siatka.Columns.Count);
 
-                Assert.Equal(new[] { "(brak)", "Ilosc", "" }, Oferta(siatka, 2, "Ilosc"));
+                Assert.Equal(new[] { "(brak)", "CenaNetto", "Ilosc", "" }, Oferta(siatka, 2, "Ilosc"));
                 Assert.Equal("Ilosc", excel.TabelaMapingu.Rows[2]["Destination"]);
-                Assert.Equal(new[] { "(brak)", "Nazwa" }, Oferta(siatka, 0, "(brak)"));
-                Assert.Equal(new[] { "(brak)", "Nazwa", "Ilosc" }, Oferta(siatka, 2));
+                Assert.Equal(new[] { "(brak)", "CenaNetto", "Nazwa" }, Oferta(siatka, 0, "(brak)"));
+                // Cena goes back to the pool, though CenaNetto holds its name.
+                Assert.Equal(new[] { "(brak)", "CenaNetto", "Nazwa", "Cena" }, Oferta(siatka, 1, "Nazwa"));
+                Assert.Equal(new[] { "(brak)", "CenaNetto", "Cena", "Ilosc" }, Oferta(siatka, 2));
 
                 mapowanie.UsunMapowanie();
                 Assert.Same(excel.TabelaMapingu, mapowanie.DajTabeleMapowania());
                 Assert.All(excel.TabelaMapingu.Rows.Cast<DataRow>(), w => Assert.Equal("", w["Destination"]));
-                Assert.Equal(new[] { "(brak)", "Nazwa", "Cena", "Ilosc", "Uwagi", "" }, Oferta(siatka, 1));
+                Assert.Equal(new[] { "(brak)", "CenaNetto", "Cena", "Nazwa", "Ilosc", "Uwagi", "" }, Oferta(siatka, 1));
             }
         }
     }

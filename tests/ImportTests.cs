@@ -143,6 +143,7 @@ namespace Testy
             Assert.Equal("Bar Mleczny", fs.Odbiorca.NazwaSkrocona);
             Assert.Equal(new[] { "Długa 7", "Krótka 1" }, fs.Odbiorca.Adresy.Select(a => a.Linia1));
             Assert.Equal("Krótka 1", fs.MiejsceDostawyZewnetrzne.Linia1);
+            Assert.Equal(MiejsceDostawy.PodanyRecznieAdresDostawyDlaOdbiorcy, fs.MiejsceDostawyTyp);
             Assert.Equal("Kurier", fs.SposobDostawy.Nazwa);
         }
 
@@ -211,6 +212,11 @@ namespace Testy
             var waluty = sfera.PodajObiektTypu<IWaluty>().DaneDomyslne;
             Assert.Same(waluty.EUR, Dokumenty.Single().Waluta);
             Assert.Same(waluty.EUR, Towary.Single().WalutaCenyEwidencyjnej);
+            Assert.Equal("PLN", waluty.PLN.Symbol);
+
+            d.NumerDokumentu = "H/1";
+            Assert.Empty(Zakup(Parametry("FZ"), d, out _));
+            Assert.Same(waluty.EUR, Dokumenty.Last().Waluta);
             Assert.Equal("PLN", waluty.PLN.Symbol);
         }
 

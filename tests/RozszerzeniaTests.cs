@@ -51,6 +51,9 @@ namespace Testy
             cel = new Cel();
             zrodlo.ReflectCopyTo(cel);
             Assert.Equal(("Kawa", 5), (cel.NAZWA, cel.Ilosc));
+
+            Assert.Equal(4, new Zrodlo { Rabat = 4 }.ReflectTo(new Zrodlo()).Rabat);
+            Assert.Null(zrodlo.ReflectTo(new Zrodlo { Rabat = 7 }).Rabat);
         }
     }
 }

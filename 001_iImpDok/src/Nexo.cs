@@ -386,7 +386,7 @@ namespace i_ImpDok
                     }
                     // The delivery-place type depends on whether a separate recipient is set on
                     // the document.
-                    _dokument.Dane.MiejsceDostawyTyp = _dokument.Dane.Odbiorca != null ? MiejsceDostawy.PodanyRecznieAdresDostawy : MiejsceDostawy.PodanyRecznieAdresDostawyDlaOdbiorcy;
+                    _dokument.Dane.MiejsceDostawyTyp = _dokument.Dane.Odbiorca != null ? MiejsceDostawy.PodanyRecznieAdresDostawyDlaOdbiorcy : MiejsceDostawy.PodanyRecznieAdresDostawy;
                     _dokument.Dane.MiejsceDostawyZewnetrzne = adresDostawy.Aktualny;
                     _dokument.Dane.SposobDostawy = sfera.PodajObiektTypu<ISposobyDostaw>().DaneDomyslne.Kurier;
                 }
@@ -506,7 +506,7 @@ namespace i_ImpDok
                                     // A single word becomes both names.
                                     p.Dane.Osoba.Imie = dok.Dostawca.OsobaKontaktowa.Split(' ').FirstOrDefault();
                                     p.Dane.Osoba.Nazwisko = dok.Dostawca.OsobaKontaktowa.Split(' ').LastOrDefault();
-                                    if (!p.Zapisz()) p.WypiszBledy();
+                                    if (!p.Zapisz()) WszystkieBledyBraki.AddRange(p.WypiszBledy());
                                     exist = p.Dane;
                                 }
                             }
@@ -697,7 +697,7 @@ namespace i_ImpDok
                                 {
                                     p.Dane.Osoba.Imie = dok.Sprzedawca.OsobaKontaktowa.Split(' ').FirstOrDefault();
                                     p.Dane.Osoba.Nazwisko = dok.Sprzedawca.OsobaKontaktowa.Split(' ').LastOrDefault();
-                                    if (!p.Zapisz()) p.WypiszBledy();
+                                    if (!p.Zapisz()) WszystkieBledyBraki.AddRange(p.WypiszBledy());
                                     exist = p.Dane;
                                 }
                             }

@@ -133,7 +133,10 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        p.SetValue(ret, Convert.ChangeType(zrodlo.GetValue(from, null), p.PropertyType), null);
+                        // A nullable target takes the value converted to its underlying type, or null.
+                        var wartosc = zrodlo.GetValue(from, null);
+                        var typ = Nullable.GetUnderlyingType(p.PropertyType);
+                        p.SetValue(ret, typ != null && wartosc == null ? null : Convert.ChangeType(wartosc, typ ?? p.PropertyType), null);
                     }
                     catch
                     {
@@ -175,7 +178,10 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        p.SetValue(ret, Convert.ChangeType(zrodlo.GetValue(from, null), p.PropertyType), null);
+                        // A nullable target takes the value converted to its underlying type, or null.
+                        var wartosc = zrodlo.GetValue(from, null);
+                        var typ = Nullable.GetUnderlyingType(p.PropertyType);
+                        p.SetValue(ret, typ != null && wartosc == null ? null : Convert.ChangeType(wartosc, typ ?? p.PropertyType), null);
                     }
                     catch
                     {

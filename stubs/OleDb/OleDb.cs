@@ -1,13 +1,16 @@
 // Stand-in for the Excel OLE DB providers (ACE, Jet), which Mono's System.Data.OleDb does not implement:
 // compiled into PomocneExcel off Windows in place of System.Data's types. It reads the workbook with
-// ExcelDataReader and runs the two statement forms that DlaExcel builds. Not the providers' code.
+// ExcelDataReader and runs the two statement forms that DlaExcel builds; its Tables schema lists the sheets and a
+// .xlsx file's named ranges in alphabetical order. Not the providers' code.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using ExcelDataReader;
 
 namespace System.Data.OleDb
@@ -21,6 +24,7 @@ namespace System.Data.OleDb
     {
         private readonly string plik;
         private DataSet arkusze;
+        private readonly List<string> nazwy = new List<string>();
 
         public OleDbConnection(string connectionString)
         {
@@ -29,7 +33,7 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// Reads every sheet; the first row holds the column names (trimmed), an empty one is named F1, F2, ...
+        /// Reads every sheet and the named ranges; the first row holds the column names, an empty one is named F1, F2, ...
         /// </summary>
         public void Open()
         {
@@ -48,16 +52,20 @@ namespace System.Data.OleDb
                     var szerokosc = wiersze.Count == 0 ? 0 : wiersze.Max(w => w.Length);
                     for (int i = 0; i < szerokosc; i++)
                     {
-                        var naglowek = i < wiersze[0].Length ? Convert.ToString(wiersze[0][i]).Trim() : "";
+                        var naglowek = i < wiersze[0].Length ? Convert.ToString(wiersze[0][i]) : "";
                         var wartosci = wiersze.Skip(1).Select(w => i < w.Length ? w[i] : null).Where(w => w != null).ToList();
                         var typy = wartosci.Select(w => w.GetType()).Distinct().ToList();
-                        arkusz.Columns.Add(naglowek == "" ? "F" + (i + 1) : naglowek, typy.Count == 1 ? typy[0] : typeof(string));
+                        arkusz.Columns.Add(naglowek.Trim() == "" ? "F" + (i + 1) : naglowek, typy.Count == 1 ? typy[0] : typeof(string));
                     }
                     foreach (var w in wiersze.Skip(1).Where(w => w.Any(k => k != null)))
                         arkusz.Rows.Add(Enumerable.Range(0, szerokosc).Select(i => i < w.Length && w[i] != null ? w[i] : DBNull.Value).ToArray());
                 }
                 while (czytnik.NextResult());
             }
+            nazwy.Clear();
+            if (plik.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase))
+                using (var zip = ZipFile.OpenRead(plik))
+                    nazwy.AddRange(XDocument.Load(zip.GetEntry("xl/workbook.xml").Open()).Descendants().Where(e => e.Name.LocalName == "definedName").Select(e => (string)e.Attribute("name")));
         }
 
         public void Close() => arkusze = null;
@@ -67,8 +75,8 @@ namespace System.Data.OleDb
         {
             var tabele = new DataTable();
             tabele.Columns.Add("TABLE_NAME");
-            foreach (DataTable arkusz in arkusze.Tables)
-                tabele.Rows.Add(arkusz.TableName);
+            foreach (var nazwa in arkusze.Tables.Cast<DataTable>().Select(a => a.TableName).Concat(nazwy).OrderBy(n => n, StringComparer.OrdinalIgnoreCase))
+                tabele.Rows.Add(nazwa);
             return tabele;
         }
 

@@ -41,7 +41,8 @@ namespace Pomocne
     /// <summary>
     /// KolumnyWzorcowe must be set before this runs on a sheet with columns, or the Contains call
     /// throws. Matching is exact and case-sensitive after trimming, so header " Nazwa " pairs with
-    /// target "Nazwa", while "nazwa" gets an empty Destination.
+    /// target "Nazwa", while "nazwa" gets an empty Destination. Source keeps the header as the sheet
+    /// has it, since the SELECT names it.
     /// </summary>
     public void ZbudujTabeleMapingu()
     {
@@ -71,7 +72,7 @@ namespace Pomocne
         {
           string kolumna = dtKolumny.Columns[iCount].ColumnName.ToString().Trim();
           DataRow row = dtTabelaMapingu.NewRow();
-          row["Source"] = kolumna;
+          row["Source"] = dtKolumny.Columns[iCount].ColumnName;
 
           if (aKolumnyWzorcowe.Contains(kolumna))
           {
@@ -116,8 +117,8 @@ namespace Pomocne
           DataTable dtEx = new DataTable();
           string[] sheets = GetSheetNames(excelConnectionString);
 
-          // Both this and CzytajKolumnyExcel take the first name from the Tables schema, so the
-          // mapping and the import read the same sheet.
+          // Both this and CzytajKolumnyExcel take the first sheet name from the Tables schema, so
+          // the mapping and the import read the same sheet.
           cmd.CommandText = "SELECT " + sKolumny + "  FROM [" + sheets[0] + "]";
           dtEx.TableName = sheets[0];
 
@@ -143,6 +144,8 @@ namespace Pomocne
 
           foreach (DataRow dr in dtInfo.Rows)
           {
+            // The schema lists named ranges beside the sheets; only a sheet's name ends with '$'.
+            if (!dr["TABLE_NAME"].ToString().Trim().TrimEnd('\'').EndsWith("$")) continue;
             result[i] = dr["TABLE_NAME"].ToString().Trim();
             i++;
           }
@@ -157,9 +160,9 @@ namespace Pomocne
 
       if (!string.IsNullOrEmpty(sFileName))
       {
-        // Any path containing ".xlsx" uses ACE, and every other file goes to Jet. An empty file
-        // name gives an empty string, so GetSheetNames returns null.
-        if (sFileName.Contains(".xlsx"))
+        // Any path containing ".xlsx", in any case, uses ACE, and every other file goes to Jet. An
+        // empty file name gives an empty string, so GetSheetNames returns null.
+        if (sFileName.ToLowerInvariant().Contains(".xlsx"))
         {
           props["Provider"] = "Microsoft.ACE.OLEDB.12.0;";
           props["Extended Properties"] = "Excel 12.0 XML";

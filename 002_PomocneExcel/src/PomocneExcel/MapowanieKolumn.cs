@@ -115,17 +115,17 @@ namespace PomocneExcel
           lPozostaleKolumny.Insert(0, sbr);
         }
 
-        // A changed value returns the previous target to the pool, unless it was "(brak)".
+        // A changed value returns the previous target to the pool, unless it was "(brak)" or empty.
         if (curcel != this.curcell && this.curcell != "n")
         {
-          if (this.curcell != sbr)
+          if (this.curcell != sbr && this.curcell != "")
             lPozostaleKolumny.Add(this.curcell);
         }
       }
 
       for (int i = 0; i < lPozostaleKolumny.Count(); i++)
       {
-        if (lPozostaleKolumny[i].Contains(this.curcell))
+        if (lPozostaleKolumny[i] == this.curcell)
         {
           lPozostaleKolumny.Remove(this.curcell);
         }
