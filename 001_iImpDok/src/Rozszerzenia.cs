@@ -133,10 +133,7 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        // A nullable target takes the value converted to its underlying type, or null.
-                        var wartosc = zrodlo.GetValue(from, null);
-                        var typ = Nullable.GetUnderlyingType(p.PropertyType);
-                        p.SetValue(ret, typ != null && wartosc == null ? null : Convert.ChangeType(wartosc, typ ?? p.PropertyType), null);
+                        p.SetValue(ret, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
                     }
                     catch
                     {
@@ -148,6 +145,15 @@ namespace i_ImpDok
 
 
             return ret;
+        }
+
+        /// <summary>
+        /// Converts a value for a property of the given type; a nullable type takes its underlying type, or null.
+        /// </summary>
+        private static object Konwertuj(object wartosc, Type typ)
+        {
+            var podstawowy = Nullable.GetUnderlyingType(typ);
+            return podstawowy != null && wartosc == null ? null : Convert.ChangeType(wartosc, podstawowy ?? typ);
         }
 
         /// <summary>
@@ -178,10 +184,7 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        // A nullable target takes the value converted to its underlying type, or null.
-                        var wartosc = zrodlo.GetValue(from, null);
-                        var typ = Nullable.GetUnderlyingType(p.PropertyType);
-                        p.SetValue(ret, typ != null && wartosc == null ? null : Convert.ChangeType(wartosc, typ ?? p.PropertyType), null);
+                        p.SetValue(ret, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
                     }
                     catch
                     {
