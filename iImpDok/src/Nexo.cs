@@ -29,14 +29,14 @@ namespace i_ImpDok
         #region Asortyment
         private Asortyment Daj_Asortyment(SubPozycja pd, ParametryImportu par, String waluta)
         {
-            Asortyment asotyment = NexoHelperClass.Core.NexoHelperClass.Asortyment_Szukaj(pd, par.SzukanieProduktu);
-            if (asotyment != null)
+            Asortyment asortyment = NexoHelperClass.Core.NexoHelperClass.Asortyment_Szukaj(pd, par.SzukanieProduktu);
+            if (asortyment != null)
             {
                 // With AktualizacjaP, an existing product's symbol and name are overwritten from
                 // the item. A failed save returns null, and the callers then treat the item as
                 // having no product.
-                if (par.AktualizacjaP) asotyment = Asortyment_Aktualizuj(asotyment, pd);
-                return asotyment;
+                if (par.AktualizacjaP) asortyment = Asortyment_Aktualizuj(asortyment, pd);
+                return asortyment;
             }
             else
             {
@@ -44,10 +44,10 @@ namespace i_ImpDok
             }
         }
 
-        private Asortyment Asortyment_Aktualizuj(Asortyment asotyment, SubPozycja poz)
+        private Asortyment Asortyment_Aktualizuj(Asortyment asortyment, SubPozycja poz)
         {
             IAsortymenty asortymenty = sfera.PodajObiektTypu<IAsortymenty>();
-            var towar = asortymenty.Znajdz(asotyment);
+            var towar = asortymenty.Znajdz(asortyment);
             towar.Dane.Symbol = poz.KodTowaru;
             towar.Dane.Nazwa = poz.Nazwa;
             if (!towar.Zapisz())
@@ -74,14 +74,14 @@ namespace i_ImpDok
                     stawkaVat = stawkaVAT_z_pozycji_dokumentu;
                 else
                 {
-                    var noweVATy = stawkiVAT.Utworz();
-                    noweVATy.Dane.Symbol = pd.StawkaVAT.ToString();
-                    noweVATy.Dane.Stawka = (decimal)pd.StawkaVAT / 100;
-                    noweVATy.Dane.Nazwa = pd.StawkaVAT.ToString();
-                    if (!noweVATy.Zapisz()) BledyBraki.AddRange(noweVATy.WypiszBledy());
+                    var nowaStawkaVat = stawkiVAT.Utworz();
+                    nowaStawkaVat.Dane.Symbol = pd.StawkaVAT.ToString();
+                    nowaStawkaVat.Dane.Stawka = (decimal)pd.StawkaVAT / 100;
+                    nowaStawkaVat.Dane.Nazwa = pd.StawkaVAT.ToString();
+                    if (!nowaStawkaVat.Zapisz()) BledyBraki.AddRange(nowaStawkaVat.WypiszBledy());
                     // If the new rate failed to save, its unsaved data is still assigned and the
                     // errors are recorded.
-                    stawkaVat = noweVATy.Dane;
+                    stawkaVat = nowaStawkaVat.Dane;
                 }
                 nowyTowar.Dane.Symbol = pd.KodTowaru;
                 nowyTowar.Dane.Nazwa = pd.Nazwa ?? pd.KodTowaru;
@@ -89,9 +89,9 @@ namespace i_ImpDok
                 var jednostkaMiaryAsortymentu = nowyTowar.JednostkiMiary.DodajPodstawowaJednostkeMiary(JednostkaMiary_Daj(pd.Jednostka));
                 if (!String.IsNullOrEmpty(pd.KodKreskowy))
                 {
-                    var kodKresowy = new InsERT.Moria.ModelDanych.KodKreskowy { Kod = pd.KodKreskowy };
-                    jednostkaMiaryAsortymentu.KodyKreskowe.Add(kodKresowy);
-                    jednostkaMiaryAsortymentu.PodstawowyKodKreskowy = kodKresowy;
+                    var kodKreskowy = new InsERT.Moria.ModelDanych.KodKreskowy { Kod = pd.KodKreskowy };
+                    jednostkaMiaryAsortymentu.KodyKreskowe.Add(kodKreskowy);
+                    jednostkaMiaryAsortymentu.PodstawowyKodKreskowy = kodKreskowy;
                 }
 
                 nowyTowar.Dane.WalutaCenyEwidencyjnej = Waluta_Szukaj(waluta);
@@ -179,7 +179,7 @@ namespace i_ImpDok
 
         private JednostkaMiaryAsortymentu Daj_JednostkeMiaryAsortymentu(Asortyment asortyment, String symbol_JM)
         {
-            var listaJednostek = sfera.PodajObiektTypu<IAsortymenty>();
+            var asortymenty = sfera.PodajObiektTypu<IAsortymenty>();
 
             // The product's unit is matched by symbol. A missing unit is added as a conversion
             // relative to the base unit and saved, then looked up again on the entity that was
@@ -187,7 +187,7 @@ namespace i_ImpDok
             var jedn = asortyment.JednostkiMiar.SingleOrDefault(x => x.JednostkaMiary.Symbol == symbol_JM);
             if (jedn == null)
             {
-                var towar = listaJednostek.Znajdz(asortyment);
+                var towar = asortymenty.Znajdz(asortyment);
                 towar.JednostkiMiary.DodajJednostkeMiary(JednostkaMiary_Daj(symbol_JM), asortyment.PodstawowaJednostkaMiaryAsortymentu);
                 if (!towar.Zapisz()) BledyBraki.AddRange(towar.WypiszBledy());
                 else
@@ -233,13 +233,13 @@ namespace i_ImpDok
             adPodmiotu.Linia3 = kh.Miejscowosc;
             adPodmiotu.Nazwa = kh.Nazwa;
         }
-        private AdresPodmiotu DodajAdres(IPodmiot p, SubAdres kh, TypAdresu ta)
+        private AdresPodmiotu DodajAdres(IPodmiot p, SubAdres adres, TypAdresu ta)
         {
             AdresPodmiotu adPodmiotu = p.DodajAdres(ta);
-            adPodmiotu.Linia1 = kh.Ulica;
-            adPodmiotu.Linia2 = kh.KodPocztowy;
-            adPodmiotu.Linia3 = kh.Miasto;
-            adPodmiotu.Nazwa = kh.Nazwa;
+            adPodmiotu.Linia1 = adres.Ulica;
+            adPodmiotu.Linia2 = adres.KodPocztowy;
+            adPodmiotu.Linia3 = adres.Miasto;
+            adPodmiotu.Nazwa = adres.Nazwa;
             return adPodmiotu;
         }
         /// <summary>
@@ -262,7 +262,7 @@ namespace i_ImpDok
             if (p.AdresPodstawowy.Linia1 == k.Ulica && p.AdresPodstawowy.Linia2 == k.KodPocztowy && p.AdresPodstawowy.Linia3 == k.Miejscowosc)
                 return true;
             else
-                return p.Adresy.Count(z => z.Linia1 == k.Ulica && z.Linia2 == k.KodPocztowy && z.Linia3 == k.Miejscowosc) > 0 ? true : false;
+                return p.Adresy.Count(z => z.Linia1 == k.Ulica && z.Linia2 == k.KodPocztowy && z.Linia3 == k.Miejscowosc) > 0;
         }
 
         /// <summary>
@@ -279,11 +279,7 @@ namespace i_ImpDok
                 {
                     osoba.Dane.Osoba.Imie = kh.OsobaKontaktowa.Split(' ').FirstOrDefault();
                     osoba.Dane.Osoba.Nazwisko = kh.OsobaKontaktowa.Split(' ').LastOrDefault();                    
-                    if (osoba.Zapisz())
-                    {
-                        Podmiot kontrahent = osoba.Dane;
-                        
-                    }
+                    osoba.Zapisz();
                 }
             p.Dane.MozliwoscNegocjacjiCeny = true;            
             p.Dane.Firma.Nazwa = p.Dane.NazwaSkrocona = kh.Nazwa;
@@ -365,7 +361,7 @@ namespace i_ImpDok
             // BledyBraki, not on the return value.
             return check;
         }
-        private void Dodaj_Dostawe(IDokumentSprzedazy _dokument, SubDokument dok)
+        private void Dodaj_Dostawe(IDokumentSprzedazy obiektDokumentu, SubDokument dok)
         {
             AdresPodmiotu adresDostawy;
             if (dok.Dostawa != null)
@@ -373,22 +369,22 @@ namespace i_ImpDok
                 // Looks up the delivery address on the recipient, or on the buyer when there is no
                 // separate recipient. SingleOrDefault throws if two addresses have the same
                 // street, postcode and town.
-                adresDostawy = (_dokument.Dane.Odbiorca ?? _dokument.Dane.Podmiot).Adresy.SingleOrDefault(z => SprawdziAdres(z, dok.Dostawa));
+                adresDostawy = (obiektDokumentu.Dane.Odbiorca ?? obiektDokumentu.Dane.Podmiot).Adresy.SingleOrDefault(z => SprawdziAdres(z, dok.Dostawa));
                 ///Gdy nie znaleziono adresu powyżej, wtedy tworzony jest nowy i ustawiany jako adres dostawy
-                if ((_dokument.Dane.Odbiorca ?? _dokument.Dane.Podmiot).AdresPodstawowy != adresDostawy)
+                if ((obiektDokumentu.Dane.Odbiorca ?? obiektDokumentu.Dane.Podmiot).AdresPodstawowy != adresDostawy)
                 {
                     if (adresDostawy == null)
                     {
-                        var p = sfera.PodajObiektTypu<IPodmioty>().Znajdz(_dokument.Dane.Odbiorca ?? _dokument.Dane.Podmiot);
-                        var ta = sfera.PodajObiektTypu<TypyAdresu>().DaneDomyslne.DoWysylki;
+                        var p = sfera.PodajObiektTypu<IPodmioty>().Znajdz(obiektDokumentu.Dane.Odbiorca ?? obiektDokumentu.Dane.Podmiot);
+                        var ta = sfera.PodajObiektTypu<ITypyAdresu>().DaneDomyslne.DoWysylki;
                         adresDostawy = DodajAdres(p, dok.Dostawa, ta);
                         if (!p.Zapisz()) BledyBraki.AddRange(p.WypiszBledy());
                     }
                     // The delivery-place type depends on whether a separate recipient is set on
                     // the document.
-                    _dokument.Dane.MiejsceDostawyTyp = _dokument.Dane.Odbiorca != null ? MiejsceDostawy.PodanyRecznieAdresDostawyDlaOdbiorcy : MiejsceDostawy.PodanyRecznieAdresDostawy;
-                    _dokument.Dane.MiejsceDostawyZewnetrzne = adresDostawy.Aktualny;
-                    _dokument.Dane.SposobDostawy = sfera.PodajObiektTypu<ISposobyDostaw>().DaneDomyslne.Kurier;
+                    obiektDokumentu.Dane.MiejsceDostawyTyp = obiektDokumentu.Dane.Odbiorca != null ? MiejsceDostawy.PodanyRecznieAdresDostawyDlaOdbiorcy : MiejsceDostawy.PodanyRecznieAdresDostawy;
+                    obiektDokumentu.Dane.MiejsceDostawyZewnetrzne = adresDostawy.Aktualny;
+                    obiektDokumentu.Dane.SposobDostawy = sfera.PodajObiektTypu<ISposobyDostaw>().DaneDomyslne.Kurier;
                 }
             }
         }
@@ -418,9 +414,9 @@ namespace i_ImpDok
                     }
                     var konfiguracja = sfera.PodajObiektTypu<IKonfiguracje>();
                     //Konwersja Konfiguracji na DokumentyHandlowe
-                    Konfiguracja firma = (Konfiguracja)konfiguracja.DaneDomyslne.GetType().GetProperties().SingleOrDefault(z => z.Name.ToUpper() == _ParImportu.TypDokumentu.ToUpper()).GetValue(konfiguracja.DaneDomyslne, null);
-                    var obiektDokumentu = sfera.PodajObiektTypu<IDokumentySprzedazy>().Utworz(firma);
-                    if (dok.DataZakonczeniaDostawy != null && dok.DataZakonczeniaDostawy != null)
+                    Konfiguracja konfiguracjaDokumentu = (Konfiguracja)konfiguracja.DaneDomyslne.GetType().GetProperties().SingleOrDefault(z => z.Name.ToUpper() == _ParImportu.TypDokumentu.ToUpper()).GetValue(konfiguracja.DaneDomyslne, null);
+                    var obiektDokumentu = sfera.PodajObiektTypu<IDokumentySprzedazy>().Utworz(konfiguracjaDokumentu);
+                    if (dok.DataZakonczeniaDostawy != null)
                         obiektDokumentu.Dane.DataSprzedazy = (DateTime)dok.DataZakonczeniaDostawy;
                     var _dokument = obiektDokumentu.Dane;
                     _dokument.Magazyn = sfera.PodajObiektTypu<IMagazyny>().Dane.Wszystkie().SingleOrDefault(z => z.Symbol == _ParImportu.Magazyn);
@@ -430,7 +426,6 @@ namespace i_ImpDok
                     if (_ParImportu.CzyNumeracjaOrg)
                     {
                         _dokument.NumerZewnetrzny = dok.NumerDokumentu;
-                        Convert.ToInt32(dok.NumerDokumentu.Split('/').Last());
                         // The number to reserve is the text after the last '/', for example "FS
                         // 12/2023" gives 2023 and "FS/12" gives 12. A non-numeric tail throws a
                         // FormatException that is caught for the whole document.
@@ -490,14 +485,14 @@ namespace i_ImpDok
                         });
                     if (_ParImportu.CzyWystawiajacyOrg && !String.IsNullOrEmpty(dok.Dostawca.OsobaKontaktowa))
                     {
-                        Podmiot exist = null;
+                        Podmiot wystawiajacy = null;
                         if (_ParImportu.CzyWystawiajacyOrg)
                         {
                             // The issuing person is matched by "first name + space + last name"
                             // against the whole contact text. Only persons (Osoba not null) are
                             // searched, and two matching persons make SingleOrDefault throw.
-                            exist = sfera.PodajObiektTypu<IPodmioty>().Dane.Wszystkie().Where(x => x.Osoba != null).SingleOrDefault(z => z.Osoba.Imie + " " + z.Osoba.Nazwisko == dok.Dostawca.OsobaKontaktowa);
-                            if (exist == null)
+                            wystawiajacy = sfera.PodajObiektTypu<IPodmioty>().Dane.Wszystkie().Where(x => x.Osoba != null).SingleOrDefault(z => z.Osoba.Imie + " " + z.Osoba.Nazwisko == dok.Dostawca.OsobaKontaktowa);
+                            if (wystawiajacy == null)
                             {
                                 using (var p = sfera.PodajObiektTypu<IPodmioty>().UtworzOsobe())
                                 {
@@ -507,14 +502,14 @@ namespace i_ImpDok
                                     p.Dane.Osoba.Imie = dok.Dostawca.OsobaKontaktowa.Split(' ').FirstOrDefault();
                                     p.Dane.Osoba.Nazwisko = dok.Dostawca.OsobaKontaktowa.Split(' ').LastOrDefault();
                                     if (!p.Zapisz()) WszystkieBledyBraki.AddRange(p.WypiszBledy());
-                                    exist = p.Dane;
+                                    wystawiajacy = p.Dane;
                                 }
                             }
                         }
-                        _dokument.WystawilaOsoba = exist.Osoba;
+                        _dokument.WystawilaOsoba = wystawiajacy.Osoba;
                     }
                     //Wyliczenie WartoscKwota
-                    decimal wartosc = 0.1M;
+                    decimal wartosc;
                     if (dok.LiczonaOd == DokumentLiczonyOd.Netto)
                         _dokument.OperacjePrzeliczaniaPozycji = new Guid("1A2B199C-38D5-4E2D-94AC-9D9F63D2CD12");
                     else
@@ -529,19 +524,19 @@ namespace i_ImpDok
                         // The payment form is matched by exact name. More than one form with the
                         // same name makes SingleOrDefault throw, and no match throws with the form
                         // name, so the document is not saved.
-                        var myEnum = (from z in sfera.PodajObiektTypu<IFormyPlatnosci>().Dane.Wszystkie()
+                        var formaPlatnosci = (from z in sfera.PodajObiektTypu<IFormyPlatnosci>().Dane.Wszystkie()
                                       where z.Nazwa == dok.FormaPlatnosci
                                       select z).SingleOrDefault();
-                        if (myEnum == null) throw new Exception($"Nie znaleziono formy płatności {dok.FormaPlatnosci}");
+                        if (formaPlatnosci == null) throw new Exception($"Nie znaleziono formy płatności {dok.FormaPlatnosci}");
                         // A payment term of zero days means immediate payment. Otherwise the due
                         // date is the issue date plus the term, for example an issue date of the
                         // 10th with a 14-day term gives the 24th. A null issue date converts to
                         // DateTime.MinValue.
                         if (dok.TerminPlatnosci == 0)
-                            obiektDokumentu.Platnosci.DodajPlatnoscNatychmiastowa(myEnum, wartosc);
+                            obiektDokumentu.Platnosci.DodajPlatnoscNatychmiastowa(formaPlatnosci, wartosc);
                         else
                         {
-                            obiektDokumentu.Platnosci.DodajPlatnoscOdroczona(myEnum, wartosc);
+                            obiektDokumentu.Platnosci.DodajPlatnoscOdroczona(formaPlatnosci, wartosc);
                             obiektDokumentu.Platnosci.DomyslnyTerminOdroczonej = Convert.ToDateTime(dok.DataWystawienia).AddDays(dok.TerminPlatnosci);
                         }
                     }
@@ -642,8 +637,8 @@ namespace i_ImpDok
                 {
                     var konfiguracja = sfera.PodajObiektTypu<IKonfiguracje>();
                     //Konwersja Konfiguracji na DokumentyHandlowe
-                    Konfiguracja firma = (Konfiguracja)konfiguracja.DaneDomyslne.GetType().GetProperties().SingleOrDefault(z => z.Name.ToUpper() == _ParImportu.TypDokumentu.ToUpper()).GetValue(konfiguracja.DaneDomyslne, null);
-                    var obiektDokumentu = sfera.PodajObiektTypu<IDokumentyZakupu>().Utworz(firma);
+                    Konfiguracja konfiguracjaDokumentu = (Konfiguracja)konfiguracja.DaneDomyslne.GetType().GetProperties().SingleOrDefault(z => z.Name.ToUpper() == _ParImportu.TypDokumentu.ToUpper()).GetValue(konfiguracja.DaneDomyslne, null);
+                    var obiektDokumentu = sfera.PodajObiektTypu<IDokumentyZakupu>().Utworz(konfiguracjaDokumentu);
                     var _dokument = obiektDokumentu.Dane;
                     _dokument.Magazyn = sfera.PodajObiektTypu<IMagazyny>().Dane.Wszystkie().SingleOrDefault(z => z.Symbol == _ParImportu.Magazyn);
                     if (_ParImportu.CzyDataOrg)
@@ -687,25 +682,25 @@ namespace i_ImpDok
 
                     if (_ParImportu.CzyWystawiajacyOrg && !String.IsNullOrEmpty(dok.Sprzedawca.OsobaKontaktowa))
                     {
-                        Podmiot exist = null;
+                        Podmiot wystawiajacy = null;
                         if (_ParImportu.CzyWystawiajacyOrg)
                         {
-                            exist = sfera.PodajObiektTypu<IPodmioty>().Dane.Wszystkie().Where(x => x.Osoba != null).SingleOrDefault(z => z.Osoba.Imie + " " + z.Osoba.Nazwisko == dok.Sprzedawca.OsobaKontaktowa);
-                            if (exist == null)
+                            wystawiajacy = sfera.PodajObiektTypu<IPodmioty>().Dane.Wszystkie().Where(x => x.Osoba != null).SingleOrDefault(z => z.Osoba.Imie + " " + z.Osoba.Nazwisko == dok.Sprzedawca.OsobaKontaktowa);
+                            if (wystawiajacy == null)
                             {
                                 using (var p = sfera.PodajObiektTypu<IPodmioty>().UtworzOsobe())
                                 {
                                     p.Dane.Osoba.Imie = dok.Sprzedawca.OsobaKontaktowa.Split(' ').FirstOrDefault();
                                     p.Dane.Osoba.Nazwisko = dok.Sprzedawca.OsobaKontaktowa.Split(' ').LastOrDefault();
                                     if (!p.Zapisz()) WszystkieBledyBraki.AddRange(p.WypiszBledy());
-                                    exist = p.Dane;
+                                    wystawiajacy = p.Dane;
                                 }
                             }
                         }
-                        _dokument.WystawilaOsoba = exist.Osoba;
+                        _dokument.WystawilaOsoba = wystawiajacy.Osoba;
                     }
                     //Wyliczenie WartoscKwota
-                    decimal wartosc = 0.1M;
+                    decimal wartosc;
                     if (dok.LiczonaOd == DokumentLiczonyOd.Netto)
                         _dokument.OperacjePrzeliczaniaPozycji = new Guid("1A2B199C-38D5-4E2D-94AC-9D9F63D2CD12");
                     else
@@ -728,7 +723,7 @@ namespace i_ImpDok
                     else
                     {
                         obiektDokumentu.Platnosci.DodajPlatnoscNatychmiastowa(_ParImportu.CzyPlatnoscGotowka ? sfera.PodajObiektTypu<IFormyPlatnosci>().DaneDomyslne.GotowkaPLN : sfera.PodajObiektTypu<IFormyPlatnosci>().DaneDomyslne.Przelew, wartosc);
-                        var kwota = obiektDokumentu.Przelicz().KwotaDoZaplaty;
+                        obiektDokumentu.Przelicz();
                     }
 
                     // Unlike the sales path, the purchase document is saved even when item errors
