@@ -110,12 +110,8 @@ namespace i_ImpDok
         /// </summary>
         public static TT ReflectTo<T, TT>(this T from, TT to, Boolean NemeSens = false, Boolean TypeSens = false)
         {
-            TT ret = to;
-
             from.GetType().GetProperties().ToList().ForEach(zrodlo =>
             {
-                var docelowe = to.GetType().GetProperties();
-
                 // SingleOrDefault throws when several target properties differ only by case, which
                 // aborts the whole copy.
                 PropertyInfo p = to.GetType().GetProperties().SingleOrDefault(x =>
@@ -133,7 +129,7 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        p.SetValue(ret, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
+                        p.SetValue(to, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
                     }
                     catch
                     {
@@ -144,7 +140,7 @@ namespace i_ImpDok
             });
 
 
-            return ret;
+            return to;
         }
 
         /// <summary>
@@ -162,13 +158,9 @@ namespace i_ImpDok
         /// </summary>
         public static void ReflectCopyTo<T, TT>(this T from, TT y, Boolean NemeSens = false, Boolean TypeSens = false)
         {
-            TT ret = y;
-
             from.GetType().GetProperties().ToList().ForEach(zrodlo =>
             {
-                var docelowe = ret.GetType().GetProperties();
-
-                PropertyInfo p = ret.GetType().GetProperties().SingleOrDefault(x =>
+                PropertyInfo p = y.GetType().GetProperties().SingleOrDefault(x =>
                 {
                     if ((NemeSens ? (x.Name == zrodlo.Name) : (x.Name.ToUpper() == zrodlo.Name.ToUpper())))
                     {
@@ -184,7 +176,7 @@ namespace i_ImpDok
                 {
                     try
                     {
-                        p.SetValue(ret, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
+                        p.SetValue(y, Konwertuj(zrodlo.GetValue(from, null), p.PropertyType), null);
                     }
                     catch
                     {
@@ -193,8 +185,6 @@ namespace i_ImpDok
                 }
 
             });
-
-            y = ret;
         }
     }
 
