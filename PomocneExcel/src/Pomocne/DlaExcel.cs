@@ -49,7 +49,6 @@ namespace Pomocne
 
       if (!string.IsNullOrEmpty(sFileName))
       {
-        dtTabelaMapingu = null;
         dtTabelaMapingu = new DataTable("TabelaMapowania");
 
         DataColumn dtColum = new DataColumn();
@@ -70,7 +69,7 @@ namespace Pomocne
         int iCount = 0;
         foreach (DataColumn dc in dtKolumny.Columns)
         {
-          string kolumna = dtKolumny.Columns[iCount].ColumnName.ToString().Trim();
+          string kolumna = dtKolumny.Columns[iCount].ColumnName.Trim();
           DataRow row = dtTabelaMapingu.NewRow();
           row["Source"] = dtKolumny.Columns[iCount].ColumnName;
 
@@ -113,7 +112,6 @@ namespace Pomocne
         {
           cmd.Connection = cn;
 
-          DataTable exceldtTableSchema = cn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
           DataTable dtEx = new DataTable();
           string[] sheets = GetSheetNames(excelConnectionString);
 
@@ -229,7 +227,6 @@ namespace Pomocne
         OleDbCommand cmd = new OleDbCommand();
         cmd.Connection = cn;
 
-        DataTable exceldtTableSchema = cn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
         DataTable dtEx = new DataTable();
 
         cmd.CommandText = "SELECT * FROM [" + sheets[0] + "]";
@@ -239,7 +236,6 @@ namespace Pomocne
         odda.Fill(dtEx);
         ds.Tables.Add(dtEx);
 
-        cmd = null;
         cn.Close();
 
         return ds;
