@@ -9,7 +9,7 @@ namespace PomocneExcel
 {
   public partial class MapowanieKolumn : UserControl
   {
-    private string curcell = "";
+    private string wartoscPrzedEdycja = "";
     private List<string> lPozostaleKolumny = new List<string>();
     private List<string> lKolumnyWzorcowe = new List<string>();
     DataTable dtTabelaMapowania = null;
@@ -42,10 +42,10 @@ namespace PomocneExcel
       {
         for (int i = 0; i < dtTabela.Rows.Count; i++)
         {
-          string curcel = dtTabela.Rows[i]["Destination"].ToString();
-          if (lPozostaleKolumny.Contains(curcel))
+          string wartosc = dtTabela.Rows[i]["Destination"].ToString();
+          if (lPozostaleKolumny.Contains(wartosc))
           {
-            lPozostaleKolumny.Remove(curcel);
+            lPozostaleKolumny.Remove(wartosc);
           }
         }
       }
@@ -102,47 +102,45 @@ namespace PomocneExcel
 
     private void radGridViewKolumny_CellEndEdit(object sender, GridViewCellEventArgs e)
     {
-      string curcel = radGridViewKolumny.CurrentCell.Value.ToString();
+      string wartosc = radGridViewKolumny.CurrentCell.Value.ToString();
 
       if (e.Column.Name == "Destination")
       {
-        lPozostaleKolumny.Remove(curcel);
+        lPozostaleKolumny.Remove(wartosc);
 
         string sbr = "(brak)";
-        bool check = sbr.All(s => lPozostaleKolumny.Contains(sbr));
-        if (check == false)
+        if (!lPozostaleKolumny.Contains(sbr))
         {
           lPozostaleKolumny.Insert(0, sbr);
         }
 
         // A changed value returns the previous target to the pool, unless it was "(brak)" or empty.
-        if (curcel != this.curcell && this.curcell != "n")
+        if (wartosc != this.wartoscPrzedEdycja && this.wartoscPrzedEdycja != "n")
         {
-          if (this.curcell != sbr && this.curcell != "")
-            lPozostaleKolumny.Add(this.curcell);
+          if (this.wartoscPrzedEdycja != sbr && this.wartoscPrzedEdycja != "")
+            lPozostaleKolumny.Add(this.wartoscPrzedEdycja);
         }
       }
 
       for (int i = 0; i < lPozostaleKolumny.Count(); i++)
       {
-        if (lPozostaleKolumny[i] == this.curcell)
+        if (lPozostaleKolumny[i] == this.wartoscPrzedEdycja)
         {
-          lPozostaleKolumny.Remove(this.curcell);
+          lPozostaleKolumny.Remove(this.wartoscPrzedEdycja);
         }
       }
     }
     private void radGridViewKolumny_CellBeginEdit(object sender, GridViewCellCancelEventArgs e)
     {
       string sbr = "(brak)";
-      bool check = sbr.All(s => lPozostaleKolumny.Contains(sbr));
-      if (check == false)
+      if (!lPozostaleKolumny.Contains(sbr))
       {
         lPozostaleKolumny.Insert(0, sbr);
       }
 
       // The row's own target is put back so the combo can still show it while editing.
-      curcell = radGridViewKolumny.CurrentCell.Value.ToString();
-      lPozostaleKolumny.Add(curcell);
+      wartoscPrzedEdycja = radGridViewKolumny.CurrentCell.Value.ToString();
+      lPozostaleKolumny.Add(wartoscPrzedEdycja);
 
     }
   }
